@@ -86,6 +86,7 @@ namespace ELTADEX.DravaRel {
         case 3: return "♥";
         case 4: return "♦";
         case 5: return "♣";
+        case 6: return "♠";
         case 8: return "◘";
         case 9: return "○";
         case 11: return "♂";
