@@ -14,7 +14,6 @@ using ELTADEX.Helpers;
 using ELTADEX.DravaRel.Text.Json;
 using ELTADEX.Optics.LightField.Lytro.Camera;
 using ELTADEX.Optics.LightField.Lytro.Net;
-using ELTADEX.Optics.LightField.Lytro.Schemas;
 
 namespace BrameTix.TheCommunicator
 {
