@@ -78,22 +78,23 @@ namespace LytroCamera
 
         private byte[] Answer(string command, byte[] payload)
         {
-            var camera = JsonNode.Parse(File.ReadAllText(Path.Combine(_storage, "camera.json")));
-            var now = DateTime.UtcNow;
+            JsonNode Camera() => JsonNode.Parse(File.ReadAllText(Path.Combine(_storage, "camera.json")));
             switch (command)
             {
                 case "C2000000": // hardware info
+                    var camera = Camera();
                     return Encoding.ASCII.GetBytes(string.Concat(new[] { "manufacturer", "serialNumber", "buildId", "softwareVersion" }
                         .Select(name => (string)camera[name] + "\0")));
                 case "C2000100": // download file
                     return File.ReadAllBytes(FilePath(Encoding.ASCII.GetString(payload).TrimEnd('\0')));
                 case "C6000003": // battery level
-                    return BitConverter.GetBytes((float)camera["batteryLevel"]);
+                    return BitConverter.GetBytes((float)Camera()["batteryLevel"]);
                 case "C6000006": // camera time
+                    var now = DateTime.UtcNow;
                     return new[] { now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, now.Millisecond }
                         .SelectMany(part => BitConverter.GetBytes((ushort)part)).ToArray();
                 case "C0000000": // take picture: one more shutter actuation
-                    lock (this)
+                    lock (_listener)
                     {
                         var path = FilePath(@"B:\LENSODOMETER.TXT");
                         var odometer = JsonNode.Parse(File.ReadAllText(path));
