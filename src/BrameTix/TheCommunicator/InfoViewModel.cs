@@ -279,11 +279,18 @@ namespace BrameTix.TheCommunicator
             // Take a picture?
             else if (e.Command == InfoViewCommands.TakePicture)
             {
-                if (NotAlreadyRunning(ref _pictureFlag))
-                    await Lytro.Queue("Taking a picture...", lytro =>
-                    {
-                        lytro.TakePicture();
-                    }, DispatcherPriority.Send);
+                try
+                {
+                    if (NotAlreadyRunning(ref _pictureFlag))
+                        await Lytro.Queue("Taking a picture...", lytro =>
+                        {
+                            lytro.TakePicture();
+                        }, DispatcherPriority.Send);
+                }
+                catch (Exception exception)
+                {
+                    ShowError(exception.Message);
+                }
 
                 _pictureFlag = 0;
                 CommandManager.InvalidateRequerySuggested();
@@ -420,7 +427,8 @@ namespace BrameTix.TheCommunicator
             get
             {
                 var view = CollectionViewSource.GetDefaultView(_propertyItems);
-                view.GroupDescriptions.Add(new PropertyGroupDescription("GroupName"));
+                if (view.GroupDescriptions.Count == 0)
+                    view.GroupDescriptions.Add(new PropertyGroupDescription("GroupName"));
                 return view;
             }
         }
