@@ -17,37 +17,37 @@ namespace ELTADEX.DravaRel {
     /// <param name="q">Quoted-Printable string to convert</param>
     /// <returns>Array of bytes converted from the Quoted-Printable string</returns>
     public static byte[] FromQuotedPrintable(string q) {
-      MemoryStream g = new MemoryStream();
+      MemoryStream output = new MemoryStream();
       // Soft line breaks are removed first so wrapped text joins up, but only in the "=\r\n" form.
       q = q.Replace("=\r\n", "");
-      for (int c=0; c<q.Length; c++) if (q[c] == '=') {
+      for (int i=0; i<q.Length; i++) if (q[i] == '=') {
         // An escape needs two more characters after '='; otherwise the '=' is kept as a literal.
-        if (c < q.Length - 2) {
+        if (i < q.Length - 2) {
           try {
             // For example, "=3D" becomes byte 0x3D, and the loop then skips the two hex digits.
-            g.WriteByte(byte.Parse(q.Substring(c + 1, 2), NumberStyles.HexNumber));
-            c += 2;
+            output.WriteByte(byte.Parse(q.Substring(i + 1, 2), NumberStyles.HexNumber));
+            i += 2;
           } catch (FormatException) {
             // If the two characters are not hex, only the '=' is written and they are read again
             // as ordinary text.
-            g.WriteByte((byte)q[c]);
+            output.WriteByte((byte)q[i]);
           }
         } else {
-          g.WriteByte((byte)q[c]);
+          output.WriteByte((byte)q[i]);
         }
-      } else if (q[c] == '_') {
-        g.WriteByte((byte)' ');
+      } else if (q[i] == '_') {
+        output.WriteByte((byte)' ');
       } else {
-        byte d = (byte)q[c];
+        byte b = (byte)q[i];
         // Only printable ASCII and tab are kept. Other control characters are dropped, including a
         // bare LF.
-        if ((d < 127 && d > 31) || (d == 9)) {
-          g.WriteByte(d);
-        } else if (d == 13 && c < q.Length - 1 && q[c + 1] == '\n') {
-          g.Write(NewLineBytes, 0, NewLineBytes.Length);
+        if ((b < 127 && b > 31) || (b == 9)) {
+          output.WriteByte(b);
+        } else if (b == 13 && i < q.Length - 1 && q[i + 1] == '\n') {
+          output.Write(NewLineBytes, 0, NewLineBytes.Length);
         }
       }
-      return g.ToArray();
+      return output.ToArray();
     }
     
     /// <summary>
