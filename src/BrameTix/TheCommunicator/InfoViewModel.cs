@@ -303,31 +303,25 @@ namespace BrameTix.TheCommunicator
             try
             {
                 // Get the hardware info.
-                var hardwareInfo = await Lytro.Queue
+                HardwareInfo = await Lytro.Queue
                 (
                     "Downloading hardware info...",
                     lytro => lytro.GetHardwareInfo()
                 );
 
-                HardwareInfo = hardwareInfo;
-
                 // Get the battery level.
-                var batteryLevel = await Lytro.Queue
+                BatteryLevel = await Lytro.Queue
                 (
                     "Querying battery level...",
                     lytro => lytro.GetBatteryLevel()
                 );
 
-                BatteryLevel = batteryLevel;
-
                 // Get the camera time.
-                var cameraTime = await Lytro.Queue
+                CameraTime = await Lytro.Queue
                 (
                     "Querying camera time...",
                     lytro => lytro.GetCameraTime()
                 );
-
-                CameraTime = cameraTime;
 
                 lock (_propertyLock)
                     _propertyItems.Clear();
